@@ -493,7 +493,7 @@ namespace AirMonit_SERVICE.Controllers
                 return alarms;
             }
         }
-        [Route("api/Alarms/dates/elements/{Element}/cities/{City}")]
+        [Route("api/Alarms/dates/elements/{elem}/cities/{City}")]
         public IEnumerable<Alarm> GetBetweenCityResume(DateTime dateIn, DateTime dateOut, string elem, string city)
         {
             List<Alarm> alarms = new List<Alarm>();
