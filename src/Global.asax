@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="AirMonit_SERVICE.WebApiApplication" Language="C#" %>
