@@ -189,7 +189,8 @@ namespace SqlServer
             BinaryWriter w = Writer();
             lock (Db)
             {
-                SqliteCommand cmd = new SqliteCommand(Regex.Replace(sql, @"DATEPART\(\s*hour\s*,\s*([^)]+)\)",
+                // SQL Server's DATEPART(hour, x)
+                using SqliteCommand cmd = new SqliteCommand(Regex.Replace(sql, @"DATEPART\(\s*hour\s*,\s*([^)]+)\)",
                     "CAST(strftime('%H', $1) AS INT)", RegexOptions.IgnoreCase), Db);
                 cmd.Parameters.AddRange(parameters);
                 using (SqliteDataReader reader = cmd.ExecuteReader())
@@ -217,7 +218,7 @@ namespace SqlServer
                 reader.GetValues(row);
                 rows.Add(row);
             }
-            names ??= new string[reader.FieldCount].Select(name => "").ToArray();
+            names ??= Enumerable.Repeat("", reader.FieldCount).ToArray();
             byte[] types = names.Select(name => name.StartsWith("INT") ? (byte)0x26 : name.StartsWith("DATETIME") ? (byte)0x6F
                 : name.StartsWith("DECIMAL") ? (byte)0x6A : (byte)0xE7).ToArray();
             // a DECIMAL column's scale: the largest of its values' (SQLite keeps no declared precision)
