@@ -59,8 +59,7 @@ namespace SqlServer
                             {
                                 0x12 => PreLogin(),
                                 0x10 => Login(),
-                                0x01 => Run(Encoding.Unicode.GetString(message, BitConverter.ToInt32(message, 0),
-                                    message.Length - BitConverter.ToInt32(message, 0)), new List<SqliteParameter>()),
+                                0x01 => Run(Encoding.Unicode.GetString(message[BitConverter.ToInt32(message, 0)..]), new List<SqliteParameter>()),
                                 0x03 => Rpc(message),
                                 _ => throw new NotSupportedException("TDS message type " + type)
                             };
