@@ -224,6 +224,7 @@ namespace AirMonit_SERVICE.Controllers
             }
             catch (Exception e)
             {
+                con.Close();
                 return Content(HttpStatusCode.BadRequest, e.ToString());
             }
         }
@@ -276,6 +277,7 @@ namespace AirMonit_SERVICE.Controllers
             catch (Exception)
             {
 
+                con.Close();
                 return alarms;
             }
         }
@@ -321,6 +323,7 @@ namespace AirMonit_SERVICE.Controllers
             }
             catch (Exception)
             {
+                con.Close();
                 return alarms;
             }
         }
@@ -443,6 +446,7 @@ namespace AirMonit_SERVICE.Controllers
             }
             catch (Exception)
             {
+                con.Close();
                 return alarms;
             }
         }
@@ -490,6 +494,7 @@ namespace AirMonit_SERVICE.Controllers
             }
             catch (Exception)
             {
+                con.Close();
                 return alarms;
             }
         }
@@ -537,6 +542,7 @@ namespace AirMonit_SERVICE.Controllers
             }
             catch (Exception)
             {
+                con.Close();
                 return alarms;
             }
         }
@@ -565,6 +571,7 @@ namespace AirMonit_SERVICE.Controllers
             }
             catch (Exception)
             {
+                con.Close();
                 return BadRequest("Data passada foi invalida, Exemplo \"Date\":2017-11-18T23:08");
             }
 
@@ -582,10 +589,12 @@ namespace AirMonit_SERVICE.Controllers
 
                 int hasInserted = cmd.ExecuteNonQuery();
 
+                con.Close();
                 return Ok(hasInserted);
             }
             catch (Exception e)
             {
+                con.Close();
                 return BadRequest("Ocorreu um erro ao inserir o alarme, verifique o tipo de dados que está a inserir " + e.Message);
             }
         }
@@ -696,6 +705,7 @@ namespace AirMonit_SERVICE.Controllers
             }
             catch (Exception)
             {
+                con.Close();
                 return events;
             }
         }
@@ -736,6 +746,7 @@ namespace AirMonit_SERVICE.Controllers
             }
             catch (Exception)
             {
+                con.Close();
                 return events;
             }
         }
