@@ -95,9 +95,9 @@ namespace AirMonit.Tests
         [Fact]
         public async Task ResumeBetweenDatesIsPerDate()
         {
-            JsonArray resume = await GetList("ResumeAlarms/date/elements/Temperature/cities/Leiria?dateIn=2017-10-12&dateOut=2017-10-12T23:59:59");
+            JsonArray resume = await GetList("ResumeAlarms/date/elements/Temperature/cities/Leiria?dateIn=2017-10-12&dateOut=2017-10-13T23:59:59");
 
-            Assert.Equal("2017-10-12T10:05:00 20/20/20 2017-10-12T10:40:00 23/23/23 2017-10-12T11:15:00 25/26/28", Summaries(resume));
+            Assert.Equal("2017-10-12T00:00:00 20/24/28 2017-10-13T00:00:00 18/18/18", Summaries(resume));
         }
 
         [Fact]

@@ -296,7 +296,7 @@ namespace AirMonit_SERVICE.Controllers
 
             try
             {
-                SqlCommand cmd = new SqlCommand("SELECT MIN(ElementValue) MIN, AVG(ElementValue) AVG, MAX(ElementValue) MAX, Date  FROM AirEntry WHERE Date BETWEEN @dateIn AND @dateOut AND City LIKE @city AND Element LIKE @elem GROUP BY Date;", con);
+                SqlCommand cmd = new SqlCommand("SELECT MIN(ElementValue) MIN, AVG(ElementValue) AVG, MAX(ElementValue) MAX, CAST(Date AS DATE) Date  FROM AirEntry WHERE Date BETWEEN @dateIn AND @dateOut AND City LIKE @city AND Element LIKE @elem GROUP BY CAST(Date AS DATE);", con);
 
                 cmd.Parameters.AddWithValue("dateIn", dateIn);
                 cmd.Parameters.AddWithValue("dateOut", dateOut);

@@ -188,7 +188,8 @@ namespace SqlServer
             BinaryWriter w = Writer();
             lock (Db)
             {
-                // SQL Server's DATEPART(hour, x)
+                // SQL Server's CAST(x AS DATE) and DATEPART(hour, x)
+                sql = Regex.Replace(sql, @"CAST\(([^()]+)\s+AS\s+DATE\s*\)", "date($1)", RegexOptions.IgnoreCase);
                 using SqliteCommand cmd = new SqliteCommand(Regex.Replace(sql, @"DATEPART\(\s*hour\s*,\s*([^)]+)\)",
                     "CAST(strftime('%H', $1) AS INT)", RegexOptions.IgnoreCase), Db);
                 cmd.Parameters.AddRange(parameters);
@@ -205,14 +206,16 @@ namespace SqlServer
             return Bytes(w);
         }
 
-        // Column types: INT, DATETIME, DECIMAL as declared, else those of the first row's values; NVARCHAR for the rest.
+        // Column types: INT, DATETIME, DECIMAL as declared, else those of the first row's values, a text that is a day as
+        // date() writes it (SQL Server's CAST(x AS DATE)) a DATETIME; NVARCHAR for the rest.
         static void Result(BinaryWriter w, SqliteDataReader reader)
         {
             List<object[]> rows = new List<object[]>();
             string[] names = null;
             while (reader.Read())
             {
-                names ??= Enumerable.Range(0, reader.FieldCount).Select(i => reader.GetDataTypeName(i).ToUpperInvariant()).ToArray();
+                names ??= Enumerable.Range(0, reader.FieldCount).Select(i => reader.GetDataTypeName(i).ToUpperInvariant())
+                    .Select((name, i) => name == "TEXT" && Regex.IsMatch(reader.GetString(i), @"^\d{4}-\d{2}-\d{2}$") ? "DATETIME" : name).ToArray();
                 object[] row = new object[reader.FieldCount];
                 reader.GetValues(row);
                 rows.Add(row);
