@@ -432,7 +432,6 @@ namespace AirMonit_SERVICE.Controllers
                     int a_value = sqlData.GetInt32(sqlData.GetOrdinal("A_ElementValue"));
                     string a_city = sqlData.GetString(sqlData.GetOrdinal("A_City"));
                     string a_condition = sqlData.GetString(sqlData.GetOrdinal("A_Condition"));
-                    DateTime alarmDate = sqlData.GetDateTime(sqlData.GetOrdinal("Date"));
 
                     AirEntry aEntry = new AirEntry(id, element, value, date, cityVal);
                     AlarmRule rule = new AlarmRule(a_element, a_city, a_value, a_condition);
@@ -480,7 +479,6 @@ namespace AirMonit_SERVICE.Controllers
                     int a_value = sqlData.GetInt32(sqlData.GetOrdinal("A_ElementValue"));
                     string a_city = sqlData.GetString(sqlData.GetOrdinal("A_City"));
                     string a_condition = sqlData.GetString(sqlData.GetOrdinal("A_Condition"));
-                    DateTime alarmDate = sqlData.GetDateTime(sqlData.GetOrdinal("Date"));
 
                     AirEntry aEntry = new AirEntry(id, element, value, date, cityVal);
                     AlarmRule rule = new AlarmRule(a_element, a_city, a_value, a_condition);
