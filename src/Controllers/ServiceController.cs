@@ -385,14 +385,13 @@ namespace AirMonit_SERVICE.Controllers
                 int id = sqlData.GetInt32(sqlData.GetOrdinal("CityElementID"));
                 string element = sqlData.GetString(sqlData.GetOrdinal("Element"));
                 int value = sqlData.GetInt32(sqlData.GetOrdinal("ElementValue"));
-                string cityVal = city;
                 DateTime date = sqlData.GetDateTime(sqlData.GetOrdinal("Date"));
                 string a_element = sqlData.GetString(sqlData.GetOrdinal("A_Element"));
                 int a_value = sqlData.GetInt32(sqlData.GetOrdinal("A_ElementValue"));
                 string a_city = sqlData.GetString(sqlData.GetOrdinal("A_City"));
                 string a_condition = sqlData.GetString(sqlData.GetOrdinal("A_Condition"));
 
-                AirEntry aEntry = new AirEntry(id, element, value, date, cityVal);
+                AirEntry aEntry = new AirEntry(id, element, value, date, city);
                 AlarmRule rule = new AlarmRule(a_element, a_city, a_value, a_condition);
                 Alarm alarm = new Alarm(aEntry, rule);
                 alarms.Add(alarm);
@@ -473,14 +472,13 @@ namespace AirMonit_SERVICE.Controllers
                     int id = sqlData.GetInt32(sqlData.GetOrdinal("CityElementID"));
                     string element = sqlData.GetString(sqlData.GetOrdinal("Element"));
                     int value = sqlData.GetInt32(sqlData.GetOrdinal("ElementValue"));
-                    string cityVal = city;
                     DateTime date = sqlData.GetDateTime(sqlData.GetOrdinal("Date"));
                     string a_element = sqlData.GetString(sqlData.GetOrdinal("A_Element"));
                     int a_value = sqlData.GetInt32(sqlData.GetOrdinal("A_ElementValue"));
                     string a_city = sqlData.GetString(sqlData.GetOrdinal("A_City"));
                     string a_condition = sqlData.GetString(sqlData.GetOrdinal("A_Condition"));
 
-                    AirEntry aEntry = new AirEntry(id, element, value, date, cityVal);
+                    AirEntry aEntry = new AirEntry(id, element, value, date, city);
                     AlarmRule rule = new AlarmRule(a_element, a_city, a_value, a_condition);
                     Alarm alarm = new Alarm(aEntry, rule);
                     alarms.Add(alarm);
