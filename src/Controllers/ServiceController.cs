@@ -403,7 +403,7 @@ namespace AirMonit_SERVICE.Controllers
         }
 
         [Route("api/Alarms/dates")]
-        public IEnumerable<Alarm> GetBetweenAlarmResume(DateTime dateIn, DateTime dateOut)
+        public IEnumerable<Alarm> GetAlarmsBetweenDates(DateTime dateIn, DateTime dateOut)
         {
             List<Alarm> alarms = new List<Alarm>();
             SqlConnection con = new SqlConnection(connectionString);
@@ -449,7 +449,7 @@ namespace AirMonit_SERVICE.Controllers
             }
         }
         [Route("api/Alarms/dates/cities/{City}")]
-        public IEnumerable<Alarm> GetBetweenAlarmResumeCity(DateTime dateIn, DateTime dateOut, string city)
+        public IEnumerable<Alarm> GetAlarmsBetweenDatesByCity(DateTime dateIn, DateTime dateOut, string city)
         {
             List<Alarm> alarms = new List<Alarm>();
             SqlConnection con = new SqlConnection(connectionString);
@@ -495,7 +495,7 @@ namespace AirMonit_SERVICE.Controllers
             }
         }
         [Route("api/Alarms/dates/elements/{elem}/cities/{City}")]
-        public IEnumerable<Alarm> GetBetweenCityResume(DateTime dateIn, DateTime dateOut, string elem, string city)
+        public IEnumerable<Alarm> GetElementAlarmsBetweenDatesByCity(DateTime dateIn, DateTime dateOut, string elem, string city)
         {
             List<Alarm> alarms = new List<Alarm>();
             SqlConnection con = new SqlConnection(connectionString);
